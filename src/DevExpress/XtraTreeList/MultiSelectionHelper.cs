@@ -1,0 +1,47 @@
+using DevExpress.XtraTreeList;
+using DevExpress.XtraTreeList.Nodes;
+using System.Collections.Generic;
+
+namespace DevExpress.XtraTreeList
+{
+    public static class TreeListMultiSelectionExtension
+    {
+        /// <summary>
+        /// returns the selected TreeListNodes in the order they are shown in the TreeList AFTER applying a sort order e.g by AfterSort
+        /// </summary>
+        public static SortedSet<TreeListNode> Sort(this TreeListMultiSelection selection)
+        {
+            // Order is fixed when each node is added, so re-sorting the tree afterwards does not
+            // reorder this set. Nodes whose indexes compare equal count as duplicates, and only
+            // the first one added is kept.
+            SortedSet<TreeListNode> sortedNodes = new SortedSet<TreeListNode>(new TreeListByIndex());
+
+            // A null selection gives an empty set, not null.
+            if (selection != null && selection is TreeListMultiSelection)
+            {
+                foreach (TreeListNode node in (TreeListMultiSelection)selection)
+                {
+                    sortedNodes.Add(node);
+                }
+            }
+
+            return sortedNodes;
+        }
+    }
+
+    class TreeListByIndex : IComparer<TreeListNode>
+    {
+        private int xIdx;
+        private int yIdx;
+
+        /// <summary>
+        /// Orders nodes by the index each node's own TreeList reports for it.
+        /// </summary>
+        public int Compare(TreeListNode x, TreeListNode y)
+        {
+            xIdx = x.TreeList.GetNodeIndex(x);
+            yIdx = y.TreeList.GetNodeIndex(y);
+            return xIdx.CompareTo(yIdx);
+        }
+    }
+}
