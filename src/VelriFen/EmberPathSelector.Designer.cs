@@ -288,7 +288,7 @@ namespace VelriFen
             this.iCopySelected.Id = 3;
             this.iCopySelected.ImageOptions.Image = ((System.Drawing.Image)(resources.GetObject("iCopySelected.ImageOptions.Image")));
             this.iCopySelected.Name = "iCopySelected";
-            this.iCopySelected.ShortcutKeyDisplayString = "Ctrl+X";
+            this.iCopySelected.ShortcutKeyDisplayString = "Ctrl+C";
             this.iCopySelected.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.OnCopySelected);
             // 
             // iCopyAll
@@ -297,7 +297,7 @@ namespace VelriFen
             this.iCopyAll.Id = 2;
             this.iCopyAll.ImageOptions.Image = ((System.Drawing.Image)(resources.GetObject("iCopyAll.ImageOptions.Image")));
             this.iCopyAll.Name = "iCopyAll";
-            this.iCopyAll.ShortcutKeyDisplayString = "Ctrl+C";
+            this.iCopyAll.ShortcutKeyDisplayString = "Ctrl+X";
             this.iCopyAll.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.OnCopyAll);
             // 
             // barManagerTree

@@ -12,7 +12,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using DevExpress.Skins;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Columns;
@@ -129,8 +128,7 @@ namespace VelriFen
 
         /// <summary>
         /// Unsubscribes before disposing so that disposing the consumer cannot raise ConnectionLost
-        /// and start the reconnect loop. The saveLayout argument is not read, so the layout is
-        /// always saved.
+        /// and start the reconnect loop.
         /// </summary>
         internal void Closing(bool saveLayout = true)
         {
@@ -154,7 +152,7 @@ namespace VelriFen
             }
             loadRoot = true;
 
-            SaveLayout();
+            if (saveLayout) SaveLayout();
         }
 
         private void SaveLayout()

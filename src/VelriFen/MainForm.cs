@@ -12,7 +12,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
-using DevExpress.XtraBars.Docking2010.Customization;
 using DevExpress.XtraEditors.Controls;
 
 using DevExpress.XtraBars.Docking;
@@ -24,7 +23,6 @@ using DevExpress.Utils.Behaviors.Common;
 using DevExpress.XtraBars.Behaviors;
 
 using VelriFen.Ember;
-using DevExpress.XtraBars.Ribbon.ViewInfo;
 
 #endregion
 
@@ -228,7 +226,7 @@ namespace VelriFen
             // Lets the viewer close its provider connection before its tab is removed.
             if (e.Document != null && e.Document.Control is EmberPathSelector)
             {
-                ((VelriFen.Ember.EmberPathSelector)e.Document.Control).Closing(true);
+                ((VelriFen.EmberPathSelector)e.Document.Control).Closing(true);
             }
         }
 
