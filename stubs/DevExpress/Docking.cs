@@ -159,9 +159,10 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             document.Page = new TabPage(control.Text) { Tag = document };
             control.TextChanged += (s, e) => document.Page.Text = control.Text;
             control.Dock = DockStyle.Fill;
-            document.Page.Controls.Add(control);
             Documents.Add(document);
+            // The page goes in first, so a first document is active before its control loads.
             tabs.TabPages.Add(document.Page);
+            document.Page.Controls.Add(control);
             closeButton.Visible = true;
             return document;
         }
@@ -170,8 +171,9 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         {
             var document = Documents.Find(d => d.Control == control);
             if (document == null) return;
-            tabs.SelectedTab = document.Page;
+            // Activated before its page is shown, so the control loads after DocumentActivate.
             Activate(document);
+            tabs.SelectedTab = document.Page;
         }
 
         /// <summary>What the close button does: raises DocumentClosing and, unless cancelled, removes

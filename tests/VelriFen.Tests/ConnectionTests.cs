@@ -27,12 +27,6 @@ namespace VelriFen.Tests
             return viewer;
         }
 
-        private static MainForm Start()
-        {
-            var form = new MainForm(new ConsoleWriter());
-            form.Show();
-            return form;
-        }
 
         [Fact]
         public void ALostProviderThatComesBackGetsTheTreeReloaded()
@@ -40,7 +34,7 @@ namespace VelriFen.Tests
             var provider = ProviderFixture.On(ProviderFixture.FreePort());
             Ui.Run(async () =>
             {
-                using (var form = Start())
+                using (var form = Ui.StartMainForm())
                 {
                     var viewer = await ConnectAsync(form, provider.Port);
                     var tree = Ui.Field<TreeList>(viewer, "treeListEmber");
@@ -64,7 +58,7 @@ namespace VelriFen.Tests
             var provider = ProviderFixture.On(ProviderFixture.FreePort());
             Ui.Run(async () =>
             {
-                using (var form = Start())
+                using (var form = Ui.StartMainForm())
                 {
                     await ConnectAsync(form, provider.Port);
                     provider.Dispose();
@@ -82,7 +76,7 @@ namespace VelriFen.Tests
             var provider = ProviderFixture.On(ProviderFixture.FreePort());
             Ui.Run(async () =>
             {
-                using (var form = Start())
+                using (var form = Ui.StartMainForm())
                 {
                     var tabs = Ui.Field<TabbedView>(form, "tabbedView");
                     TreeListColumn Value(EmberPathSelector v) => Ui.Field<TreeListColumn>(v, "treeListColumnValue");

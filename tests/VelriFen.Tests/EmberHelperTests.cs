@@ -23,9 +23,6 @@ namespace VelriFen.Tests
 
         public void Dispose() => clients.ForEach(c => c?.Dispose());
 
-        private static T Find<T>(INode node, string path) where T : class, IElement =>
-            (T)path.Split('/').Skip(1).Aggregate((IElement)node, (n, id) => ((INode)n).Children.First(c => c.Identifier == id));
-
         private async Task<Consumer<MyRoot>> ConnectAsync(ProviderFixture p, ChildrenRetrievalPolicy policy = ChildrenRetrievalPolicy.All)
         {
             var client = await EmberHelper.ConnectAsync(p.Host, p.Port, null);
@@ -47,27 +44,27 @@ namespace VelriFen.Tests
                 try
                 {
                     var root = (await ConnectAsync(provider)).Root;
-                    var studio = Find<INode>(root, "/Studio");
+                    var studio = ProviderFixture.Find<INode>(root, "/Studio");
                     Assert.Equal("Sample provider tree of the viewer's tests", studio.Description);
-                    var gain = Find<IParameter>(root, "/Studio/audio/gain");
+                    var gain = ProviderFixture.Find<IParameter>(root, "/Studio/audio/gain");
                     Assert.Equal("/Studio/audio/gain", gain.GetPath());
                     Assert.Equal("Integer -6 -60 12 ReadWrite", $"{gain.Type} {gain.Value} {gain.Minimum} {gain.Maximum} {gain.Access}");
                     Assert.IsType<long>(gain.Value);
                     Assert.Equal(new[] { "sample.gain", "sample.level" }, gain.SchemaIdentifiers);
-                    Assert.Equal(0.75, Find<IParameter>(root, "/Studio/audio/level").Value);
-                    Assert.Equal(false, Find<IParameter>(root, "/Studio/audio/mute").Value);
-                    var mode = Find<IParameter>(root, "/Studio/audio/mode");
+                    Assert.Equal(0.75, ProviderFixture.Find<IParameter>(root, "/Studio/audio/level").Value);
+                    Assert.Equal(false, ProviderFixture.Find<IParameter>(root, "/Studio/audio/mute").Value);
+                    var mode = ProviderFixture.Find<IParameter>(root, "/Studio/audio/mode");
                     Assert.Equal("Enum 1 on", $"{mode.Type} {mode.Value} {mode.EnumMap[1].Key}");
                     Assert.IsType<long>(mode.Value);
-                    Assert.Equal("stream", Find<IParameter>(root, "/Studio/identity/source").EnumMap.Single(e => e.Value == 2).Key);
-                    Assert.Equal(ParameterAccess.Read, Find<IParameter>(root, "/Studio/audio/peak").Access);
-                    Assert.Equal(ParameterAccess.Write, Find<IParameter>(root, "/Studio/identity/secret").Access);
-                    Assert.Equal(1000L, Find<IParameter>(root, "/Studio/audio/eq/band1/frequency").Value);
-                    Assert.False(Find<INode>(root, "/Studio/spare").IsOnline);
-                    var router = Find<IMatrix>(root, "/Studio/router");
+                    Assert.Equal("stream", ProviderFixture.Find<IParameter>(root, "/Studio/identity/source").EnumMap.Single(e => e.Value == 2).Key);
+                    Assert.Equal(ParameterAccess.Read, ProviderFixture.Find<IParameter>(root, "/Studio/audio/peak").Access);
+                    Assert.Equal(ParameterAccess.Write, ProviderFixture.Find<IParameter>(root, "/Studio/identity/secret").Access);
+                    Assert.Equal(1000L, ProviderFixture.Find<IParameter>(root, "/Studio/audio/eq/band1/frequency").Value);
+                    Assert.False(ProviderFixture.Find<INode>(root, "/Studio/spare").IsOnline);
+                    var router = ProviderFixture.Find<IMatrix>(root, "/Studio/router");
                     Assert.Equal((4, 4, 2, 1), (router.Sources.Count, router.Targets.Count, router.Connections.Count, router.Labels.Count));
                     Assert.Equal(new[] { 1 }, router.Connections[0]);
-                    var add = Find<IFunction>(root, "/Studio/add");
+                    var add = ProviderFixture.Find<IFunction>(root, "/Studio/add");
                     Assert.Equal(new[] { "a", "b", "sum" }, add.Arguments.Concat(add.Result).Select(a => a.Key));
                     Assert.IsAssignableFrom<System.Collections.IList>(studio.Children);
                 }
@@ -98,8 +95,8 @@ namespace VelriFen.Tests
                 studio.ChildrenRetrievalPolicy = ChildrenRetrievalPolicy.DirectOnly;
                 await consumer.SendAsync();
                 Assert.Equal(new[] { "audio", "identity", "spare", "router", "add", "labels" }, studio.Children.Select(c => c.Identifier));
-                Assert.Empty(Find<INode>(consumer.Root, "/Studio/audio").Children);
-                Assert.Equal(2, Find<IMatrix>(consumer.Root, "/Studio/router").Connections.Count);
+                Assert.Empty(ProviderFixture.Find<INode>(consumer.Root, "/Studio/audio").Children);
+                Assert.Equal(2, ProviderFixture.Find<IMatrix>(consumer.Root, "/Studio/router").Connections.Count);
             });
         }
 
@@ -113,10 +110,10 @@ namespace VelriFen.Tests
                 {
                     var consumer = await ConnectAsync(provider, ChildrenRetrievalPolicy.DirectOnly);
                     await EmberHelper.RetrieveAllChildrenAsync(consumer, consumer.Root, null);
-                    Assert.Equal(1000L, Find<IParameter>(consumer.Root, "/Studio/audio/eq/band1/frequency").Value);
-                    Assert.Equal("In 4", Find<IParameter>(consumer.Root, "/Studio/labels/sources/s3").Value);
-                    Assert.Empty(Find<INode>(consumer.Root, "/Studio/spare").Children);
-                    Assert.Empty(Find<IMatrix>(consumer.Root, "/Studio/router").Connections);
+                    Assert.Equal(1000L, ProviderFixture.Find<IParameter>(consumer.Root, "/Studio/audio/eq/band1/frequency").Value);
+                    Assert.Equal("In 4", ProviderFixture.Find<IParameter>(consumer.Root, "/Studio/labels/sources/s3").Value);
+                    Assert.Empty(ProviderFixture.Find<INode>(consumer.Root, "/Studio/spare").Children);
+                    Assert.Empty(ProviderFixture.Find<IMatrix>(consumer.Root, "/Studio/router").Connections);
                 }
                 finally { EmberHelper.IgnoreMatrices = EmberOption.IgnoreMatrices = false; }
             });
@@ -134,21 +131,21 @@ namespace VelriFen.Tests
                 var uiThread = Thread.CurrentThread;
                 bool received = false, onUiThread = true;
                 client.EmberDataReceived += (s, e) => { received = true; onUiThread &= Thread.CurrentThread == uiThread; };
-                var gain = Find<IParameter>(editor, "/Studio/audio/gain");
-                var level = Find<IParameter>(editor, "/Studio/audio/level");
+                var gain = ProviderFixture.Find<IParameter>(editor, "/Studio/audio/gain");
+                var level = ProviderFixture.Find<IParameter>(editor, "/Studio/audio/level");
                 try
                 {
                     gain.Value = -20L;
                     level.Value = 0.25;
-                    await Ui.Until(() => Equals(Find<IParameter>(watcher, "/Studio/audio/level").Value, 0.25));
-                    Assert.Equal(-20L, Find<IParameter>(watcher, "/Studio/audio/gain").Value);
+                    await Ui.Until(() => Equals(ProviderFixture.Find<IParameter>(watcher, "/Studio/audio/level").Value, 0.25));
+                    Assert.Equal(-20L, ProviderFixture.Find<IParameter>(watcher, "/Studio/audio/gain").Value);
                     Assert.True(received && onUiThread);
                 }
                 finally
                 {
                     gain.Value = -6L;
                     level.Value = 0.75;
-                    await Ui.Until(() => Equals(Find<IParameter>(watcher, "/Studio/audio/level").Value, 0.75));
+                    await Ui.Until(() => Equals(ProviderFixture.Find<IParameter>(watcher, "/Studio/audio/level").Value, 0.75));
                 }
             });
         }

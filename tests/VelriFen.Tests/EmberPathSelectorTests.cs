@@ -72,7 +72,7 @@ namespace VelriFen.Tests
             var consumer = await Consumer<MyRoot>.CreateAsync(client, 60000, 0);
             owned.Add(consumer);
             owned.Add(client);
-            return path => (IParameter)path.Split('/').Skip(1).Aggregate((IElement)consumer.Root, (n, id) => ((INode)n).Children.First(c => c.Identifier == id));
+            return path => ProviderFixture.Find<IParameter>(consumer.Root, path);
         }
 
         [Fact]
@@ -184,9 +184,10 @@ namespace VelriFen.Tests
                     await Enter("identity/tag", "0x01 2 \"AB\" 300", new byte[] { 1, 2, 65, 66 });
                     await Enter("identity/tag", "0X0A 0XFF ", new byte[] { 10, 255 });
 
-                    // Not writable: a read-only editor; nodes have none.
+                    // Not writable: a read-only editor; triggers and nodes have none.
                     Assert.True(((TextBox)await Edit("audio/peak")).ReadOnly);
                     Key(tree.ActiveEditor, Keys.Escape);
+                    Assert.Null(await Edit("audio/reset"));
                     Assert.Null(await Edit("audio"));
                 }
             });

@@ -9,8 +9,8 @@ namespace VelriFen.Tests
 {
     public class LogPanelTests
     {
-        [Fact]
-        public void ConsoleOutputReachesTheLogOnlyWhileLoggingIsEnabled()
+        /// <summary>Runs the test on the main window with Console's output going through its ConsoleWriter, as Program sets it up.</summary>
+        private static void WithConsole(Action<MainForm, TextBox> test)
         {
             var console = Console.Out;
             Ui.Run(async () =>
@@ -19,27 +19,7 @@ namespace VelriFen.Tests
                 Console.SetOut(writer);
                 try
                 {
-                    using (var form = new MainForm(writer))
-                    {
-                        form.Show();
-                        var panel = Ui.Field<DockPanel>(form, "dockPanelLogging");
-                        var box = Ui.Field<TextBox>(form, "_textBox");
-                        IButton Button(string tag) => panel.CustomHeaderButtons.First(b => (string)b.Properties.Tag == tag);
-
-                        Console.WriteLine("before");
-                        panel.PerformClick(Button("LOGGING"));
-                        Assert.Equal("Disable Logging", Button("LOGGING").Properties.Caption);
-                        Console.WriteLine("while on");
-                        Console.Write("part");
-                        panel.PerformClick(Button("LOGGING"));
-                        Console.WriteLine("after");
-
-                        Assert.Equal("while on" + Environment.NewLine + "part", box.Text);
-                        Assert.Equal("Enable Logging", Button("LOGGING").Properties.Caption);
-
-                        panel.PerformClick(Button("CLEAR"));
-                        Assert.Equal("", box.Text);
-                    }
+                    using (var form = Ui.StartMainForm(writer)) test(form, Ui.Field<TextBox>(form, "_textBox"));
                 }
                 finally
                 {
@@ -51,36 +31,36 @@ namespace VelriFen.Tests
         }
 
         [Fact]
-        public void PastSixThousandLinesTheOldestThousandGo()
+        public void ConsoleOutputReachesTheLogOnlyWhileLoggingIsEnabled() => WithConsole((form, box) =>
         {
-            var console = Console.Out;
-            Ui.Run(async () =>
-            {
-                var writer = new ConsoleWriter();
-                Console.SetOut(writer);
-                try
-                {
-                    using (var form = new MainForm(writer))
-                    {
-                        form.Show();
-                        var box = Ui.Field<TextBox>(form, "_textBox");
-                        MainForm.IsLogging = true;
+            var panel = Ui.Field<DockPanel>(form, "dockPanelLogging");
+            IButton Button(string tag) => panel.CustomHeaderButtons.First(b => (string)b.Properties.Tag == tag);
 
-                        Console.Write(string.Concat(Enumerable.Range(0, 5999).Select(i => "line " + i + Environment.NewLine)));
-                        Assert.Equal("line 0", box.Lines[0]);
-                        Console.WriteLine("line 5999");
+            Console.WriteLine("before");
+            panel.PerformClick(Button("LOGGING"));
+            Assert.Equal("Disable Logging", Button("LOGGING").Properties.Caption);
+            Console.WriteLine("while on");
+            Console.Write("part");
+            panel.PerformClick(Button("LOGGING"));
+            Console.WriteLine("after");
 
-                        Assert.Equal("line 1000", box.Lines[0]);
-                        Assert.Equal(5000, box.Lines.Count(l => l.Length > 0));
-                    }
-                }
-                finally
-                {
-                    Console.SetOut(console);
-                    MainForm.IsLogging = false;
-                }
-                await System.Threading.Tasks.Task.Yield();
-            });
-        }
+            Assert.Equal("while on" + Environment.NewLine + "part", box.Text);
+            Assert.Equal("Enable Logging", Button("LOGGING").Properties.Caption);
+
+            panel.PerformClick(Button("CLEAR"));
+            Assert.Equal("", box.Text);
+        });
+
+        [Fact]
+        public void PastSixThousandLinesTheOldestThousandGo() => WithConsole((form, box) =>
+        {
+            MainForm.IsLogging = true;
+            Console.Write(string.Concat(Enumerable.Range(0, 5999).Select(i => "line " + i + Environment.NewLine)));
+            Assert.Equal("line 0", box.Lines[0]);
+            Console.WriteLine("line 5999");
+
+            Assert.Equal("line 1000", box.Lines[0]);
+            Assert.Equal(5000, box.Lines.Count(l => l.Length > 0));
+        });
     }
 }

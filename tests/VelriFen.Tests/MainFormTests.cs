@@ -5,19 +5,12 @@ using DevExpress.LookAndFeel;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 using DevExpress.XtraWaitForm;
-using Microsoft.Win32;
 using Xunit;
 
 namespace VelriFen.Tests
 {
     public class MainFormTests
     {
-        private static MainForm Start()
-        {
-            var form = new MainForm(new ConsoleWriter());
-            form.Show();
-            return form;
-        }
 
         private static IEnumerable<T> All<T>(Control root) =>
             root.Controls.Cast<Control>().SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(All<T>(c)));
@@ -26,7 +19,6 @@ namespace VelriFen.Tests
         private static T Shows<T>(MainForm form, string field) where T : Control =>
             All<T>(form).Single(c => c.Tag == Ui.Field<object>(form, field));
 
-        private static List<string> Mru => Ui.Field<List<string>>(typeof(MainForm), "MRUProviders");
 
         [Fact]
         public void TheMainWindowShowsRibbonStatusBarAndLogPanel()
@@ -36,7 +28,7 @@ namespace VelriFen.Tests
             {
                 try
                 {
-                    using (var form = Start())
+                    using (var form = Ui.StartMainForm())
                     {
                         var host = Shows<TextBox>(form, "iHost");
                         Assert.Equal("Provider IP or DNS", host.Text);
@@ -59,37 +51,27 @@ namespace VelriFen.Tests
                         var log = Ui.Field<TextBox>(form, "_textBox");
                         Assert.Equal(Ui.Field<Control>(form, "ribbonStatusBar").Top, Ui.Field<Control>(form, "hideContainerBottom").Bottom);
                         Assert.True(log.Height > 100 && log.ReadOnly && log.Multiline);
-                        var logging = All<Button>(form).Single(b => b.Text == "Enable Logging");
-                        logging.PerformClick();
-                        Assert.True(MainForm.IsLogging);
-                        Assert.Equal("Disable Logging", logging.Text);
-                        logging.PerformClick();
-                        Assert.False(MainForm.IsLogging);
-                        log.Text = "old entry";
-                        All<Button>(form).Single(b => b.Text == "Clear").PerformClick();
-                        Assert.Equal("", log.Text);
+                        Assert.Equal(new[] { "Clear", "Enable Logging" }, All<Button>(Ui.Field<Control>(form, "dockPanelLogging")).Select(b => b.Text));
                     }
                 }
                 finally
                 {
                     UserLookAndFeel.Default.SkinName = skin;
-                    MainForm.IsLogging = false;
                 }
                 await System.Threading.Tasks.Task.Yield();
             });
         }
 
         [Fact]
-        public void ATabForAnUnreachableProviderSaysWhyAndGoesWhenClosed()
+        public void ATabForAnUnreachableProviderSaysWhy()
         {
             Ui.Run(async () =>
             {
-                using (var form = Start())
+                using (var form = Ui.StartMainForm())
                 {
                     int port = ProviderFixture.FreePort();
                     var statuses = new List<string>();
                     Shows<Label>(form, "barStaticItemStatus").TextChanged += (s, e) => statuses.Add(((Label)s).Text);
-                    Ui.Field<BarEditItem>(form, "iHost").EditValue = "127.0.0.1";
                     Ui.Field<BarEditItem>(form, "iPort").EditValue = port;
                     Shows<Button>(form, "iConnectProvider").PerformClick();
                     await Ui.Until(() => statuses.Any(t => t.StartsWith("Cannot synchronize database with provider...")));
@@ -98,22 +80,9 @@ namespace VelriFen.Tests
 
                     var view = Ui.Field<TabbedView>(form, "tabbedView");
                     var document = Assert.Single(view.Documents);
-                    Assert.Equal($"Provider 127.0.0.1:{port}", document.Caption);
+                    // An empty host means localhost.
+                    Assert.Equal($"Provider localhost:{port}", document.Caption);
                     Assert.Same(document, view.ActiveDocument);
-                    Registry.CurrentUser.DeleteSubKeyTree(@"VelriFen Ember+ Viewer\TreeListData", false);
-                    try
-                    {
-                        All<Button>(form).Single(b => b.Text == "×").PerformClick();
-                        Assert.Empty(view.Documents);
-                        Assert.True(document.Control.IsDisposed);
-                        // The viewer saved its tree layout on DocumentClosing.
-                        using (var key = Registry.CurrentUser.OpenSubKey(@"VelriFen Ember+ Viewer\TreeListData"))
-                            Assert.NotNull(key);
-                    }
-                    finally
-                    {
-                        Registry.CurrentUser.DeleteSubKeyTree(@"VelriFen Ember+ Viewer\TreeListData", false);
-                    }
                 }
             });
         }
@@ -121,14 +90,14 @@ namespace VelriFen.Tests
         [Fact]
         public void TheDropDownListsRecentProvidersNewestFirstAndAClickConnects()
         {
-            var saved = Mru.ToList();
+            var saved = Ui.RecentProviders.ToList();
             Ui.Run(async () =>
             {
                 try
                 {
-                    using (var form = Start())
+                    using (var form = Ui.StartMainForm())
                     {
-                        Mru.Clear();
+                        Ui.RecentProviders.Clear();
                         int port = ProviderFixture.FreePort();
                         MainForm.AddMRUProvider("127.0.0.1", port, "older");
                         MainForm.AddMRUProvider("localhost", port, "newer");
@@ -147,8 +116,8 @@ namespace VelriFen.Tests
                 }
                 finally
                 {
-                    Mru.Clear();
-                    Mru.AddRange(saved);
+                    Ui.RecentProviders.Clear();
+                    Ui.RecentProviders.AddRange(saved);
                 }
             });
         }

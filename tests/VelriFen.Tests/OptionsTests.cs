@@ -12,7 +12,6 @@ namespace VelriFen.Tests
     {
         private static readonly string[] names = { "Timeout", "BufferSize", "Slot", "DynamicLoading", "ShowDescription", "IgnoreMatrices", "SkinName", "1", "2" };
 
-        private static List<string> Mru => Ui.Field<List<string>>(typeof(MainForm), "MRUProviders");
 
         private static void ClearStored()
         {
@@ -20,12 +19,6 @@ namespace VelriFen.Tests
                 foreach (var name in names) key.DeleteValue(name, false);
         }
 
-        private static MainForm Start()
-        {
-            var form = new MainForm(new ConsoleWriter());
-            form.Show();
-            return form;
-        }
 
         private static void SetDefaults()
         {
@@ -42,7 +35,7 @@ namespace VelriFen.Tests
             {
                 try
                 {
-                    using (var form = Start())
+                    using (var form = Ui.StartMainForm())
                     {
                         var config = Ui.Field<BarButtonItem>(form, "iConfig");
                         Ui.OnNextModal(dlg =>
@@ -70,7 +63,7 @@ namespace VelriFen.Tests
                     }
 
                     SetDefaults();
-                    using (Start())
+                    using (Ui.StartMainForm())
                     {
                         Assert.Equal(new object[] { 4321, 1024, (byte)7, -1, true, true, true },
                             new object[] { EmberHelper.EmberTimeout, EmberHelper.BufferSize, EmberHelper.Slot, EmberHelper.DynamicLoading,
@@ -79,13 +72,13 @@ namespace VelriFen.Tests
 
                     // A stored value of the wrong type keeps the current setting.
                     MainForm.SaveRegistry("Timeout", "fast");
-                    using (Start()) Assert.Equal(4321, EmberHelper.EmberTimeout);
+                    using (Ui.StartMainForm()) Assert.Equal(4321, EmberHelper.EmberTimeout);
                 }
                 finally
                 {
                     SetDefaults();
                     ClearStored();
-                    Mru.Clear();
+                    Ui.RecentProviders.Clear();
                 }
                 await System.Threading.Tasks.Task.Yield();
             });
@@ -94,15 +87,15 @@ namespace VelriFen.Tests
         [Fact]
         public void RecentProvidersAreNewestFirstUniqueAndAtMostFifteen()
         {
-            Mru.Clear();
+            Ui.RecentProviders.Clear();
             for (int i = 1; i <= 17; i++) MainForm.AddMRUProvider("host" + i, 9000 + i, "p" + i);
             MainForm.AddMRUProvider("host5", 9005, "p5");
 
-            Assert.Equal(15, Mru.Count);
-            Assert.Equal(new[] { "host5:9005/p5", "host17:9017/p17", "host16:9016/p16" }, Mru.GetRange(0, 3));
-            Assert.Single(Mru, "host5:9005/p5");
-            Assert.DoesNotContain("host2:9002/p2", Mru);
-            Mru.Clear();
+            Assert.Equal(15, Ui.RecentProviders.Count);
+            Assert.Equal(new[] { "host5:9005/p5", "host17:9017/p17", "host16:9016/p16" }, Ui.RecentProviders.GetRange(0, 3));
+            Assert.Single(Ui.RecentProviders, "host5:9005/p5");
+            Assert.DoesNotContain("host2:9002/p2", Ui.RecentProviders);
+            Ui.RecentProviders.Clear();
 
             Assert.Equal("Studio", MainForm.GetMRUProvider("10.0.0.1:9001/Studio", out var host, out var port));
             Assert.Equal(("10.0.0.1", 9001), (host, port));
@@ -120,8 +113,8 @@ namespace VelriFen.Tests
             {
                 try
                 {
-                    Mru.Clear();
-                    using (var form = Start())
+                    Ui.RecentProviders.Clear();
+                    using (var form = Ui.StartMainForm())
                     {
                         MainForm.AddMRUProvider("older", 9001, "A");
                         MainForm.AddMRUProvider("newer", 9002, "B");
@@ -129,18 +122,18 @@ namespace VelriFen.Tests
                         form.Close();
                     }
 
-                    Mru.Clear();
+                    Ui.RecentProviders.Clear();
                     UserLookAndFeel.Default.SkinName = "Office 2016 Colorful";
-                    using (Start())
+                    using (Ui.StartMainForm())
                     {
-                        Assert.Equal(new[] { "newer:9002/B", "older:9001/A" }, Mru);
+                        Assert.Equal(new[] { "newer:9002/B", "older:9001/A" }, Ui.RecentProviders);
                         Assert.Equal("Office 2016 Dark", UserLookAndFeel.Default.SkinName);
                     }
                 }
                 finally
                 {
                     ClearStored();
-                    Mru.Clear();
+                    Ui.RecentProviders.Clear();
                 }
                 await System.Threading.Tasks.Task.Yield();
             });

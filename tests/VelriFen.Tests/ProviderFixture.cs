@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
@@ -62,6 +63,11 @@ namespace VelriFen.Tests
             }
             catch (InvalidOperationException) { }
         }
+
+        /// <summary>The element at the path ("/Studio/audio/gain") below the consumer's root.</summary>
+        public static T Find<T>(Lawo.EmberPlusSharp.Model.INode root, string path) where T : class, Lawo.EmberPlusSharp.Model.IElement =>
+            (T)path.Split('/').Skip(1).Aggregate((Lawo.EmberPlusSharp.Model.IElement)root,
+                (n, id) => ((Lawo.EmberPlusSharp.Model.INode)n).Children.First(c => c.Identifier == id));
 
         /// <summary>stubs/provider, found from this source file's place in the repository.</summary>
         private static string ProviderDirectory([CallerFilePath] string source = "") =>

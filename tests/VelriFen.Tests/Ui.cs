@@ -61,6 +61,17 @@ namespace VelriFen.Tests
             return (T)type.GetField(name, flags).GetValue(owner is Type ? null : owner);
         }
 
+        /// <summary>The main window as Program makes it, shown.</summary>
+        public static MainForm StartMainForm(ConsoleWriter writer = null)
+        {
+            var form = new MainForm(writer ?? new ConsoleWriter());
+            form.Show();
+            return form;
+        }
+
+        /// <summary>MainForm's list of recent providers.</summary>
+        public static System.Collections.Generic.List<string> RecentProviders => Field<System.Collections.Generic.List<string>>(typeof(MainForm), "MRUProviders");
+
         /// <summary>Acts on the next modal form that opens (a message box, a dialog), e.g. to read and close it.</summary>
         public static void OnNextModal(Action<Form> act)
         {
