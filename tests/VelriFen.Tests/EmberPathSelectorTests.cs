@@ -268,7 +268,7 @@ namespace VelriFen.Tests
         }
 
         [Fact]
-        public void SortAndTheUnboundLoadCounterServeOtherCode()
+        public void SortAndTheUnboundLoadCounterServeOtherCode() => Ui.Run(async () =>
         {
             var tree = new TreeList();
             tree.VirtualTreeGetChildNodes += (s, e) => e.Children = e.Node is string ? null : new[] { "a", "b" };
@@ -284,6 +284,8 @@ namespace VelriFen.Tests
             tree.EndUnboundLoad();
             Assert.False(TreeListHelper.IsUnboundLoad(tree));
             Assert.Equal(0, TreeListHelper.UnboundLoadCounter(tree));
-        }
+            tree.Dispose();
+            await Task.Yield();
+        });
     }
 }
