@@ -184,7 +184,11 @@ namespace DevExpress.XtraBars.Ribbon
         }
 
         /// <summary>Runs update on the control's thread whenever the item changes, until the control is disposed.</summary>
-        private static void Watch(BarItem item, Control control, Action update)
+        private static void Watch(BarItem item, Control control, Action update) =>
+            Watch(control, update, h => item.Changed += h, h => item.Changed -= h);
+
+        /// <summary>Runs update on the control's thread whenever the event is raised, until the control is disposed.</summary>
+        private static void Watch(Control control, Action update, Action<EventHandler> subscribe, Action<EventHandler> unsubscribe)
         {
             EventHandler handler = (s, e) =>
             {
@@ -192,8 +196,8 @@ namespace DevExpress.XtraBars.Ribbon
                 if (control.InvokeRequired) control.BeginInvoke(update);
                 else update();
             };
-            item.Changed += handler;
-            control.Disposed += (s, e) => item.Changed -= handler;
+            subscribe(handler);
+            control.Disposed += (s, e) => unsubscribe(handler);
         }
 
         private static FlowLayoutPanel Row(params Control[] controls)
@@ -265,14 +269,7 @@ namespace DevExpress.XtraBars.Ribbon
             {
                 if (!showing && list.SelectedItem != null) UserLookAndFeel.Default.SkinName = (string)list.SelectedItem;
             };
-            EventHandler changed = (s, e) =>
-            {
-                if (list.IsDisposed) return;
-                if (list.InvokeRequired) list.BeginInvoke(show);
-                else show();
-            };
-            UserLookAndFeel.Default.StyleChanged += changed;
-            list.Disposed += (s, e) => UserLookAndFeel.Default.StyleChanged -= changed;
+            Watch(list, show, h => UserLookAndFeel.Default.StyleChanged += h, h => UserLookAndFeel.Default.StyleChanged -= h);
             return list;
         }
     }
