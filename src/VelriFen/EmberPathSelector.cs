@@ -402,8 +402,8 @@ namespace VelriFen
 
                 try
                 {
-                    // retryCount is decremented after each attempt and checked below zero, so
-                    // there are at most 6 attempts: the counter goes 4, 3, 2, 1, 0, then -1, at
+                    // retryCount is decremented after each failed attempt and checked below zero,
+                    // so there are at most 6 attempts: the counter goes 4, 3, 2, 1, 0, then -1, at
                     // which point the loop gives up. The loop ends early as soon as an attempt
                     // sets _root.
                     int retryCount = 5;
@@ -417,7 +417,7 @@ namespace VelriFen
                         // A null sender selects the quiet reconnect mode of ConnectToProvider.
                         await ConnectToProvider(null);
 
-                        if ((--retryCount) < 0)
+                        if (_root == null && (--retryCount) < 0)
                         {
                             _setStatusText?.Invoke("Connection to provider finally lost... (giving up after 5 retries)!");
                             _addLogText?.Invoke("Reconnecting... (giving up after 5 retries)!" + Environment.NewLine);
@@ -584,10 +584,10 @@ namespace VelriFen
                             {
                                 try
                                 {
-                                    // The numeric value is used as a position in EnumMap to pick
-                                    // the label shown next to it. If that lookup or cast fails,
-                                    // the plain value is shown.
-                                    e.CellData = $"{prop.Value} ({prop.EnumMap[(int)(long)prop.Value].Key})";
+                                    // The EnumMap entry with the numeric value gives the label
+                                    // shown next to it. If that lookup or cast fails, the plain
+                                    // value is shown.
+                                    e.CellData = $"{prop.Value} ({prop.EnumMap.First(m => m.Value == (int)(long)prop.Value).Key})";
                                 }
                                 catch
                                 {
@@ -733,7 +733,7 @@ namespace VelriFen
             // the whole tree node by node.
             if (_dynamicLoading > 0)
             {
-                if (treeListEmber.Nodes.FirstNode.Expanded)
+                if (treeListEmber.Nodes.FirstNode?.Expanded == true)
                     treeListEmber.CollapseAll();
             }
             else
@@ -742,7 +742,7 @@ namespace VelriFen
                 try
                 {
                     System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
-                    if (treeListEmber.Nodes.FirstNode.Expanded)
+                    if (treeListEmber.Nodes.FirstNode?.Expanded == true)
                         treeListEmber.CollapseAll();
                     else
                         treeListEmber.ExpandAll();
@@ -977,6 +977,8 @@ namespace VelriFen
             // node in the tree is copied. In lazy mode that is only the parts loaded so far.
             if (_allowMultipleSelection && !all)
             {
+                // With nothing checked there is nothing to copy, and no message is shown.
+                if (SelectedEmberPaths.Count == 0) return;
                 System.Windows.Forms.Clipboard.SetText(string.Join(Environment.NewLine, SelectedEmberPaths));
                 XtraMessageBox.Show((IWin32Window)this, "All checked parameter paths are copied to the clipboard");
             }

@@ -235,6 +235,9 @@ namespace VelriFen.Tests
                     Assert.DoesNotContain("/Studio/audio" + Environment.NewLine, copied[1]);
                     Click(Box(gain).Value);
                     Assert.Empty(viewer.SelectedEmberPaths);
+                    // Nothing checked: nothing to copy, the clipboard keeps what it had.
+                    Key(tree, Keys.Control | Keys.C);
+                    Assert.Equal(copied[1], Clipboard.GetText());
                 }
             });
         }
@@ -271,10 +274,16 @@ namespace VelriFen.Tests
         public void SortAndTheUnboundLoadCounterServeOtherCode() => Ui.Run(async () =>
         {
             var tree = new TreeList();
-            tree.VirtualTreeGetChildNodes += (s, e) => e.Children = e.Node is string ? null : new[] { "a", "b" };
+            tree.VirtualTreeGetChildNodes += (s, e) => e.Children = e.Node is string id ? (id.Length == 1 ? new[] { id + "1", id + "2" } : null) : new[] { "a", "b" };
             tree.DataSource = new object();
             tree.FocusedNode = tree.Nodes[1];
             Assert.Equal(new[] { tree.Nodes[1] }, tree.Selection.Sort());
+            // Nodes under different parents come in the order shown, none dropped.
+            tree.ExpandAll();
+            var a = tree.Nodes[0];
+            tree.FocusedNode = tree.Nodes[1].Nodes[0];
+            Ui.Field<List<TreeListNode>>(tree.Selection, "nodes").AddRange(new[] { a.Nodes[0], a });
+            Assert.Equal(new[] { a, a.Nodes[0], tree.FocusedNode }, tree.Selection.Sort());
             Assert.Empty(((TreeListMultiSelection)null).Sort());
             tree.BeginUnboundLoad();
             tree.BeginUnboundLoad();

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
+using DevExpress.XtraTreeList;
 using DevExpress.XtraWaitForm;
 using Xunit;
 
@@ -83,6 +85,12 @@ namespace VelriFen.Tests
                     // An empty host means localhost.
                     Assert.Equal($"Provider localhost:{port}", document.Caption);
                     Assert.Same(document, view.ActiveDocument);
+
+                    // The column button over the empty tree does nothing.
+                    var tree = Ui.Field<TreeList>(document.Control, "treeListEmber");
+                    typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0) });
+                    Assert.Equal(0, tree.Nodes.Count);
                 }
             });
         }

@@ -12,8 +12,7 @@ namespace DevExpress.XtraTreeList
         public static SortedSet<TreeListNode> Sort(this TreeListMultiSelection selection)
         {
             // Order is fixed when each node is added, so re-sorting the tree afterwards does not
-            // reorder this set. Nodes whose indexes compare equal count as duplicates, and only
-            // the first one added is kept.
+            // reorder this set.
             SortedSet<TreeListNode> sortedNodes = new SortedSet<TreeListNode>(new TreeListByIndex());
 
             // A null selection gives an empty set, not null.
@@ -35,10 +34,16 @@ namespace DevExpress.XtraTreeList
         private int yIdx;
 
         /// <summary>
-        /// Orders nodes by the index each node's own TreeList reports for it.
+        /// Orders nodes as shown: a parent before its children, and nodes under different parents
+        /// by their parents' order; siblings by the index their TreeList reports for each.
         /// </summary>
         public int Compare(TreeListNode x, TreeListNode y)
         {
+            int order;
+            if (x == y) return 0;
+            if (x.Level > y.Level) return (order = Compare(x.ParentNode, y)) != 0 ? order : 1;
+            if (x.Level < y.Level) return (order = Compare(x, y.ParentNode)) != 0 ? order : -1;
+            if (x.ParentNode != y.ParentNode) return Compare(x.ParentNode, y.ParentNode);
             xIdx = x.TreeList.GetNodeIndex(x);
             yIdx = y.TreeList.GetNodeIndex(y);
             return xIdx.CompareTo(yIdx);

@@ -28,14 +28,16 @@ namespace VelriFen.Ember {
         /// </summary>
         public static async Task<S101Client> ConnectAsync(string host, int port, Action<string> addLogText) {
             LastErrorMessage = string.Empty;
+            TcpClient tcp = null;
             try {
-                var tcp = new TcpClient();
+                tcp = new TcpClient();
                 await tcp.ConnectAsync(host, port);
                 var strm = tcp.GetStream();
                 // The client reads and writes through the TCP stream of the new connection.
                 return new S101Client(tcp, strm.ReadAsync, strm.WriteAsync, new S101Logger(GlowTypes.Instance, Console.Out), EmberTimeout, BufferSize);
             }
             catch (Exception ex) {
+                tcp?.Close();
                 LastErrorMessage = ex.Message;
                 addLogText?.Invoke("Connect Exception: " + ex.Message + Environment.NewLine);
             }
