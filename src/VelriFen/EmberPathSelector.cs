@@ -980,7 +980,7 @@ namespace VelriFen
                 // With nothing checked there is nothing to copy, and no message is shown.
                 if (SelectedEmberPaths.Count == 0) return;
                 System.Windows.Forms.Clipboard.SetText(string.Join(Environment.NewLine, SelectedEmberPaths));
-                XtraMessageBox.Show((IWin32Window)this, "All checked parameter paths are copied to the clipboard");
+                XtraMessageBox.Show(this, "All checked parameter paths are copied to the clipboard");
             }
             else
             {
@@ -1000,7 +1000,7 @@ namespace VelriFen
                             }
                         });
                         System.Windows.Forms.Clipboard.SetText(sb.ToString());
-                        XtraMessageBox.Show((IWin32Window)this, "All paths of all parameters are copied to the clipboard");
+                        XtraMessageBox.Show(this, "All paths of all parameters are copied to the clipboard");
                     }
                 }
                 catch { }
@@ -1010,7 +1010,7 @@ namespace VelriFen
         public void DoPrint()
         {
             var title = $"{_host}:{_port}";
-            PrintManager.ShowPrintPreview(treeListEmber, (IWin32Window) this, false, true,
+            PrintManager.ShowPrintPreview(treeListEmber, this, false, true,
                                             title,
                                             new[] {
                                                 "User: " + Environment.UserName,

@@ -37,20 +37,20 @@ namespace VelriFen {
                                     if (cellInfo.Bounds.IntersectsWith(viewInfo.ViewRects.Rows)) {
                                         // Bottom-left of the cell, so the menu opens just below
                                         // the focused cell.
-                                        return (tree as Control).PointToScreen(new Point(cellInfo.Bounds.Left, cellInfo.Bounds.Bottom));
+                                        return tree.PointToScreen(new Point(cellInfo.Bounds.Left, cellInfo.Bounds.Bottom));
                                     }
                                 }
                             }
 
-                            return (tree as Control).PointToScreen(new Point(rowInfo.Bounds.Left, rowInfo.Bounds.Bottom));
+                            return tree.PointToScreen(new Point(rowInfo.Bounds.Left, rowInfo.Bounds.Bottom));
                         }
                     }
                 }
 
-                return (tree as Control).PointToScreen(new Point(viewInfo.ViewRects.Rows.Left, viewInfo.ViewRects.Rows.Top));
+                return tree.PointToScreen(new Point(viewInfo.ViewRects.Rows.Left, viewInfo.ViewRects.Rows.Top));
             }
 
-            return (tree as Control).PointToScreen(Point.Empty);
+            return tree.PointToScreen(Point.Empty);
         }
 
         /// <summary>

@@ -16,9 +16,9 @@ namespace DevExpress.XtraTreeList
             SortedSet<TreeListNode> sortedNodes = new SortedSet<TreeListNode>(new TreeListByIndex());
 
             // A null selection gives an empty set, not null.
-            if (selection != null && selection is TreeListMultiSelection)
+            if (selection != null)
             {
-                foreach (TreeListNode node in (TreeListMultiSelection)selection)
+                foreach (TreeListNode node in selection)
                 {
                     sortedNodes.Add(node);
                 }

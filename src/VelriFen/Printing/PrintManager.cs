@@ -117,9 +117,9 @@ namespace VelriFen.Printing {
             try {
                 using (var printer = new PrintingSystem()) {
                     var link = new PrintableComponentLink(printer);
-                    ApplyPageSettings(link as PrintableComponentLink, printer.PageSettings.PageSettings);
+                    ApplyPageSettings(link, printer.PageSettings.PageSettings);
 
-                    var expOptions = (printer as PrintingSystemBase).ExportOptions;
+                    var expOptions = printer.ExportOptions;
                     // Exported files are opened after export.
                     expOptions.PrintPreview.ActionAfterExport = ActionAfterExport.Open;
                     expOptions.PrintPreview.DefaultExportFormat = (PrintingSystemCommand)30;
@@ -167,19 +167,19 @@ namespace VelriFen.Printing {
 
                     expOptions.Rtf.ExportMode = RtfExportMode.SingleFile;
 
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)32, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)38, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)33, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)34, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)35, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)36, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)28, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)41, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)47, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)45, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)46, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)43, CommandVisibility.All);
-                    (printer as PrintingSystemBase).SetCommandVisibility((PrintingSystemCommand)44, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)32, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)38, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)33, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)34, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)35, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)36, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)28, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)41, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)47, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)45, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)46, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)43, CommandVisibility.All);
+                    printer.SetCommandVisibility((PrintingSystemCommand)44, CommandVisibility.All);
 
                     // Component and landscape are set after export options, again overriding the
                     // orientation taken from the page settings.
@@ -204,21 +204,21 @@ namespace VelriFen.Printing {
                         }
                     }
 
-                    (link as PrintableComponentLink).CreateDocument(printer);
+                    link.CreateDocument(printer);
                     printer.Links.Add(link);
 
                     // Document is checked for null before fitting; scaling to one page width
                     // applies only after the document is created.
-                    if (scaleToPage && (printer as PrintingSystemBase).Document != null) {
-                        (printer as PrintingSystemBase).Document.AutoFitToPagesWidth = 1;
+                    if (scaleToPage && printer.Document != null) {
+                        printer.Document.AutoFitToPagesWidth = 1;
                     }
 
                     // The form is disposed after the modal dialog closes, before the printing
                     // system is disposed.
                     using (var frm = new PrintPreviewRibbonFormEx()) {
-                        (frm as Form).Text = "Preview - " + documentName;
-                        (frm as DevExpress.XtraPrinting.Preview.PrintPreviewRibbonFormExBase).PrintingSystem = (printer as PrintingSystemBase);
-                        (frm as DevExpress.XtraPrinting.Preview.PrintPreviewRibbonFormExBase).ShowDialog(new DevExpress.LookAndFeel.UserLookAndFeel(owner));
+                        frm.Text = "Preview - " + documentName;
+                        frm.PrintingSystem = printer;
+                        frm.ShowDialog(new DevExpress.LookAndFeel.UserLookAndFeel(owner));
                     }
                 }
             }
