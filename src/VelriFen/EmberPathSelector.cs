@@ -89,7 +89,7 @@ namespace VelriFen
                 }
                 else
                 {
-                    treeListEmber.OptionsView.ShowCheckBoxes = false; ;
+                    treeListEmber.OptionsView.ShowCheckBoxes = false;
                 }
             }
         }

@@ -165,9 +165,7 @@ namespace VelriFen
             try {
                 using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("VelriFen Ember+ Viewer"))
                 {
-                    object val = rk.GetValue(key, defaultValue);
-
-                    return val;
+                    return rk.GetValue(key, defaultValue);
                 }
             } catch {
 

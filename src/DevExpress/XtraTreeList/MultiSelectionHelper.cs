@@ -30,9 +30,6 @@ namespace DevExpress.XtraTreeList
 
     class TreeListByIndex : IComparer<TreeListNode>
     {
-        private int xIdx;
-        private int yIdx;
-
         /// <summary>
         /// Orders nodes as shown: a parent before its children, and nodes under different parents
         /// by their parents' order; siblings by the index their TreeList reports for each.
@@ -44,9 +41,7 @@ namespace DevExpress.XtraTreeList
             if (x.Level > y.Level) return (order = Compare(x.ParentNode, y)) != 0 ? order : 1;
             if (x.Level < y.Level) return (order = Compare(x, y.ParentNode)) != 0 ? order : -1;
             if (x.ParentNode != y.ParentNode) return Compare(x.ParentNode, y.ParentNode);
-            xIdx = x.TreeList.GetNodeIndex(x);
-            yIdx = y.TreeList.GetNodeIndex(y);
-            return xIdx.CompareTo(yIdx);
+            return x.TreeList.GetNodeIndex(x).CompareTo(y.TreeList.GetNodeIndex(y));
         }
     }
 }
