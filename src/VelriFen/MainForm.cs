@@ -408,28 +408,28 @@ namespace VelriFen
 
         private void popupMenuAddProvider_BeforePopup(object sender, CancelEventArgs e)
         {
-            BuildPopupLibraryLinks();
+            BuildPopupProviderLinks();
         }
 
         private void popupMenuAddProvider_CloseUp(object sender, EventArgs e)
         {
-            ClearPopupLibraryLinks();
+            ClearPopupProviderLinks();
         }
 
         /// <summary>
         /// The popup is rebuilt from the MRU list every time it opens, so it always shows the
         /// current order.
         /// </summary>
-        private void BuildPopupLibraryLinks()
+        private void BuildPopupProviderLinks()
         {
-            ClearPopupLibraryLinks();
+            ClearPopupProviderLinks();
             foreach (string mru in MRUProviders)
             {
-                BarButtonItem barLibrary = new DevExpress.XtraBars.BarButtonItem();
-                barLibrary.Caption = mru;
-                barLibrary.Tag = mru;
-                barLibrary.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(OnConnect);
-                popupMenuAddProvider.AddItem(barLibrary);
+                BarButtonItem barProvider = new DevExpress.XtraBars.BarButtonItem();
+                barProvider.Caption = mru;
+                barProvider.Tag = mru;
+                barProvider.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(OnConnect);
+                popupMenuAddProvider.AddItem(barProvider);
             }
         }
 
@@ -438,14 +438,14 @@ namespace VelriFen
         /// from OnConnect and removed from the bar manager so they do not pile up across openings
         /// of the popup.
         /// </summary>
-        private void ClearPopupLibraryLinks()
+        private void ClearPopupProviderLinks()
         {
             for (int i = popupMenuAddProvider.ItemLinks.Count - 1; i >= 0; i--)
             {
                 BarItemLink itemLink = popupMenuAddProvider.ItemLinks[i];
-                BarButtonItem barLibrary = itemLink.Item as BarButtonItem;
-                if (barLibrary != null)
-                    barLibrary.ItemClick -= new DevExpress.XtraBars.ItemClickEventHandler(OnConnect);
+                BarButtonItem barProvider = itemLink.Item as BarButtonItem;
+                if (barProvider != null)
+                    barProvider.ItemClick -= new DevExpress.XtraBars.ItemClickEventHandler(OnConnect);
                 itemLink.Manager.Items.Remove(itemLink.Item);
             }
             popupMenuAddProvider.ClearLinks();
