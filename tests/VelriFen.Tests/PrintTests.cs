@@ -18,7 +18,7 @@ namespace VelriFen.Tests
             public Item[] Children = new Item[0];
         }
 
-        // Job 11: the preview shows the tree's rows (children under expanded parents, no image column)
+        // The preview shows the tree's rows (children under expanded parents, no image column)
         // between header and footer; Print writes that document to the temp folder; other controls are ignored.
         [Fact]
         public void PreviewAndPrintTheTree()
